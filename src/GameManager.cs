@@ -155,8 +155,9 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        // Offline income is capped at one day, 86400 seconds, however long the game was closed.
-        double maximumOfflineDuration = ts.TotalSeconds > 86400 ? 86400 : ts.TotalSeconds;
+        // Offline income is capped at one day, 86400 seconds, however long the game was closed (or
+        // the clock went back).
+        double maximumOfflineDuration = Math.Abs(ts.TotalSeconds) > 86400 ? 86400 : Math.Abs(ts.TotalSeconds);
         // Refreshes timeProcess before it is used as the divisor below, so the current grocery
         // store level applies.
         GroceryStoreManager.instance.UpdateSpeed();
@@ -180,7 +181,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            AddToBalance(balanceOffline * bonusAdAux);
+            AddToBalance(balanceOffline);
             ShowBalanceOffline(ts);
             gameLoaded = true;
         }
