@@ -126,6 +126,10 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
+        /// <summary>
+        /// The file the values were read from; a new start of the app (or another file) reads it again.
+        /// </summary>
+        static string loadedFrom;
 
         static string FilePath
         {
@@ -136,8 +140,9 @@ namespace UnityEngine
         {
             get
             {
-                if (values == null)
+                if (loadedFrom != FilePath)
                 {
+                    loadedFrom = FilePath;
                     values = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
                 }
                 return values;
