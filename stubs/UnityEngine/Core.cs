@@ -174,11 +174,6 @@ namespace UnityEngine
             Values[key] = value.ToString();
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));

@@ -186,12 +186,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         internal bool prefab;
         public bool activeSelf { get; internal set; } = true;
-        public int layer;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -304,11 +298,6 @@ namespace UnityEngine
                 Engine.Refresh(gameObject);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledCalled; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -323,11 +312,6 @@ namespace UnityEngine
             Engine.coroutines.RemoveAll(c => c.routine == routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.coroutines.RemoveAll(c => c.owner == this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1);
@@ -336,11 +320,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.invokes.RemoveAll(i => i.owner == this);
         }
     }
 
@@ -358,16 +337,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent)
         {
             if (parentValue != null)
@@ -382,11 +351,6 @@ namespace UnityEngine
             Engine.Refresh(gameObject);
         }
 
-        public void SetParent(Transform newParent, bool worldPositionStays)
-        {
-            SetParent(newParent);
-        }
-
         public void SetAsFirstSibling()
         {
             if (parentValue != null)
@@ -394,11 +358,6 @@ namespace UnityEngine
                 parentValue.children.Remove(this);
                 parentValue.children.Insert(0, this);
             }
-        }
-
-        public Transform Find(string childName)
-        {
-            return children.FirstOrDefault(child => child.gameObject.name == childName);
         }
     }
 
