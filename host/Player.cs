@@ -46,16 +46,24 @@ public static class Player
     }
 
     /// <summary>
-    /// Clicks the first active button whose object path ends with the given path.
+    /// Clicks the first active button whose object path ends with the given path, or with " #N" after
+    /// the path the Nth.
     /// </summary>
     public static string Tap(string path)
     {
-        var matches = Engine.Objects.Where(go => go.activeInHierarchy && go.GetComponent<Button>() != null && ("/" + PathOf(go)).EndsWith("/" + path)).ToList();
-        if (matches.Count == 0)
+        int index = 0;
+        int mark = path.LastIndexOf(" #");
+        if (mark >= 0)
         {
-            return "no active button " + path;
+            index = int.Parse(path.Substring(mark + 2)) - 1;
+            path = path.Substring(0, mark);
         }
-        var button = matches[0].GetComponent<Button>();
+        var matches = Engine.Objects.Where(go => go.activeInHierarchy && go.GetComponent<Button>() != null && ("/" + PathOf(go)).EndsWith("/" + path)).ToList();
+        if (matches.Count <= index)
+        {
+            return "no active button " + path + (index > 0 ? " #" + (index + 1) : "");
+        }
+        var button = matches[index].GetComponent<Button>();
         if (!button.interactable)
         {
             return PathOf(button.gameObject) + " cannot be pressed now";

@@ -40,6 +40,11 @@ namespace UnityEngine.SceneManagement
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>
+        /// Set while the app is in the background: as on a phone, it then gets no frames.
+        /// </summary>
+        public static bool Paused { get; private set; }
+
+        /// <summary>
         /// The scene's objects in creation order, prefabs left out.
         /// </summary>
         public static IEnumerable<GameObject> Objects
@@ -116,10 +121,14 @@ namespace UnityEngine.SceneManagement
         }
 
         /// <summary>
-        /// One frame: Start where due, Update, coroutines, Invoke timers, tweens, LateUpdate.
+        /// One frame, none while paused: Start where due, Update, coroutines, Invoke timers, tweens, LateUpdate.
         /// </summary>
         public static void Step(float deltaTime)
         {
+            if (Paused)
+            {
+                return;
+            }
             frame++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
@@ -168,6 +177,7 @@ namespace UnityEngine.SceneManagement
 
         public static void Pause(bool paused)
         {
+            Paused = paused;
             foreach (var behaviour in Running())
             {
                 Call(behaviour, "OnApplicationPause", paused);
