@@ -227,12 +227,13 @@ public static class Scene
 
     /// <summary>
     /// What a new process has: every static field of the game and the stand-ins back at its initial
-    /// state: value fields cleared, collections made anew, objects dropped.
+    /// state: value fields cleared, collections made anew, objects dropped. The stand-in store's records
+    /// are the store's, not the app's, and stay.
     /// </summary>
     static void ResetStatics()
     {
         var assembly = typeof(GameManager).Assembly;
-        foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t != typeof(UnityEngine.Purchasing.StandInStore)))
         {
             foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {

@@ -89,6 +89,12 @@ public class SessionTests
         TestGame.Tap("buttonNoAds");
         Assert.False(Advertisement.bannerShowing);
         Assert.False(TestGame.Shown("buttonNoAds"));
+
+        Player.Quit();
+        TestGame.Start(true);
+        TestGame.Run(1);
+        Assert.False(Advertisement.bannerShowing);
+        Assert.False(TestGame.Shown("buttonNoAds"));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing) and the store behind it (Google Play or the App Store).
 // Only what IAPManager calls. The store answers every purchase unpaid unless a test has called
-// StandInStore.ApproveNextPurchase(); it keeps the purchases it approved and the receipts it issued.
+// StandInStore.ApproveNextPurchase(); it keeps the purchases it approved, by player, and the receipts it issued.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -219,7 +219,8 @@ namespace UnityEngine.Purchasing
         internal static bool approveNext;
         /// <summary>Receipt text to what it records.</summary>
         internal static Dictionary<string, IssuedReceipt> issued = new Dictionary<string, IssuedReceipt>();
-        /// <summary>Store and store-specific product ID to the receipt of its purchase.</summary>
+        /// <summary>The player's account (its PlayerPrefs file), store and store-specific product ID to
+        /// the receipt of its purchase. Kept in memory across starts of the app.</summary>
         internal static Dictionary<string, string> owned = new Dictionary<string, string>();
 
         /// <summary>For tests only: the next purchase asked of the store is paid for.</summary>
@@ -231,7 +232,7 @@ namespace UnityEngine.Purchasing
 
         internal static string Key(string storeName, string storeId)
         {
-            return storeName + "/" + storeId;
+            return PlayerPrefs.FilePath + "/" + storeName + "/" + storeId;
         }
 
         internal static string Issue(string storeName, string storeId)

@@ -131,7 +131,7 @@ namespace UnityEngine
         /// </summary>
         static string loadedFrom;
 
-        static string FilePath
+        internal static string FilePath
         {
             get { return Environment.GetEnvironmentVariable("PLAYERPREFS") ?? "playerprefs.json"; }
         }
