@@ -51,17 +51,12 @@ public static class Player
     /// </summary>
     public static string Tap(string path)
     {
-        int index = 0;
-        int mark = path.LastIndexOf(" #");
-        if (mark >= 0)
-        {
-            index = int.Parse(path.Substring(mark + 2)) - 1;
-            path = path.Substring(0, mark);
-        }
-        var matches = Engine.Objects.Where(go => go.activeInHierarchy && go.GetComponent<Button>() != null && ("/" + PathOf(go)).EndsWith("/" + path)).ToList();
+        string[] parts = path.Split(" #");
+        int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
+        var matches = Engine.Objects.Where(go => go.activeInHierarchy && go.GetComponent<Button>() != null && ("/" + PathOf(go)).EndsWith("/" + parts[0])).ToList();
         if (matches.Count <= index)
         {
-            return "no active button " + path + (index > 0 ? " #" + (index + 1) : "");
+            return "no active button " + path;
         }
         var button = matches[index].GetComponent<Button>();
         if (!button.interactable)

@@ -32,17 +32,16 @@ namespace UnityEngine.SceneManagement
         internal static List<InvokeTimer> invokes = new List<InvokeTimer>();
         internal static int holdRefresh;
         static bool loaded;
+        /// <summary>
+        /// Set while the app is in the background: as on a phone, it then gets no frames.
+        /// </summary>
+        static bool paused;
         static int frame;
 
         /// <summary>
         /// Set by Application.Quit; the host ends the game when it sees it.
         /// </summary>
         public static bool QuitRequested { get; internal set; }
-
-        /// <summary>
-        /// Set while the app is in the background: as on a phone, it then gets no frames.
-        /// </summary>
-        public static bool Paused { get; private set; }
 
         /// <summary>
         /// The scene's objects in creation order, prefabs left out.
@@ -125,7 +124,7 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static void Step(float deltaTime)
         {
-            if (Paused)
+            if (paused)
             {
                 return;
             }
@@ -177,7 +176,7 @@ namespace UnityEngine.SceneManagement
 
         public static void Pause(bool paused)
         {
-            Paused = paused;
+            Engine.paused = paused;
             foreach (var behaviour in Running())
             {
                 Call(behaviour, "OnApplicationPause", paused);
