@@ -81,6 +81,9 @@ public class GameManager : MonoBehaviour
         UpdateSpeedBonus();
 
         CheckOfflineEarnings();
+        // Only from here on does an unpause pay the time away, so the unpause that Unity sends as the
+        // app starts does not pay what the line above paid.
+        gameLoaded = true;
 
         // The boost buttons and the ladybug are re-checked on fixed intervals for the whole
         // session.
@@ -119,7 +122,7 @@ public class GameManager : MonoBehaviour
             PlayerDataManager.instance.SavePlayerData();
             SetNotifications();
         }
-        else if (instance != null && PlayerDataManager.instance.totalPlaytime.TotalSeconds > 100)
+        else if (gameLoaded && instance != null && PlayerDataManager.instance.totalPlaytime.TotalSeconds > 100)
         {
             CheckOfflineEarnings();
         }

@@ -162,7 +162,8 @@ public class PlayerDataManager : MonoBehaviour
             p = JsonUtility.FromJson<PlayerData>(decryptedData);
         }
 
-        if (totalPlaytime.TotalMilliseconds < p.totalPlaytime)
+        bool newer = totalPlaytime.TotalMilliseconds < p.totalPlaytime;
+        if (newer)
         {
             stages = CheckListData<StagePlayerData>(stages, p.stages);
 
@@ -189,7 +190,9 @@ public class PlayerDataManager : MonoBehaviour
             ObscuredPrefs.SetString("data", saveGameData);
         }
 
-        if (saveData)
+        // An older save that was not applied is not stored either, so it cannot overwrite newer
+        // progress.
+        if (saveData && newer)
         {
             ObscuredPrefs.SetString("data", saveGameData);
         }

@@ -36,7 +36,9 @@ public class OfflineTests
     public void TenMinutesAwayPaysWhatTheModalShowsAndAClockSetBackCostsIt()
     {
         TestGame.Start();
-        TestGame.Run(10.5f);
+        // Over 100 s of play: the unpause that the app gets as it starts again then checks the offline
+        // time too.
+        TestGame.Run(100.5f);
         // A profit boost is running at the save and still when the player is back.
         TestGame.Tap("buttonBoostDouble");
         double saved = TestGame.Balance;

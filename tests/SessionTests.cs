@@ -59,6 +59,7 @@ public class SessionTests
         double loaded = TestGame.Balance;
         TestGame.Data.SetPlayerData(older);
         Assert.Equal(2, (int)TestGame.Data.stages[0].bought);
+        Assert.NotEqual(older, ObscuredPrefs.GetString("data"));
         Assert.Equal(loaded, TestGame.Balance);
     }
 

@@ -60,7 +60,8 @@ namespace UnityEngine.SceneManagement
         }
 
         /// <summary>
-        /// Wakes the scene the host built: Awake and OnEnable on each active behaviour in creation order.
+        /// Wakes the scene the host built: Awake and OnEnable on each active behaviour in creation order, then,
+        /// as Unity does as an app starts, OnApplicationPause(false).
         /// </summary>
         public static void LoadScene()
         {
@@ -69,6 +70,7 @@ namespace UnityEngine.SceneManagement
             {
                 Wake(go);
             }
+            Pause(false);
         }
 
         internal static void Refresh(GameObject root)
