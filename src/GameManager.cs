@@ -451,7 +451,7 @@ public class GameManager : MonoBehaviour
             // tween cancelled, so the offer lasts 10 seconds per check.
             LeanTween.value(1, 0, 10).setOnUpdate((float val) => { UIManager.instance.imageBoostSpeedMask.fillAmount = val; }).setOnComplete(() =>
             {
-                LeanTween.cancel(UIManager.instance.imageBoostSpeedMask.gameObject);
+                LeanTween.cancel(UIManager.instance.imageBoostSpeedMask.transform.parent.gameObject);
                 UIManager.instance.buttonBoostSpeed.gameObject.SetActive(false);
             });
         }

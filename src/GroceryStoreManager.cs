@@ -385,15 +385,14 @@ public class GroceryStoreManager : MonoBehaviour
     #region Update
     private void Update()
     {
+        // Wheels and conveyors run at a speed of at most 40.
         float speedAux = speed + boost;
+        speedAux = System.Math.Min(speedAux, 40.0f);
         curPosition += (Time.deltaTime * 0.2f * speedAux);
         // Only the fractional part drives the wheel angle, so the rotation wraps each half turn
         // and precision loss from the growing double stays out of the angle.
         var fraction = (float)(curPosition - System.Math.Floor(curPosition));
         var angle = fraction * 360.0f * 0.5f;
-        // The cap is applied after the position has already advanced, so it has no effect on this
-        // frame.
-        speedAux = System.Math.Min(speedAux, 40.0f);
         for (var i = 0; i < rectTransformWheels.Length; i++)
         {
             rectTransformWheels[i].localEulerAngles = new Vector3(0.0f, 0.0f, -angle);

@@ -527,6 +527,7 @@ public class ModalManager : MonoBehaviour
     {
         // Removed again in CloseModalRewardVideo, so the video button stays in sync only while
         // this modal is open.
+        AdManager.OnUpdateRewardVideo -= UpdateUIRewardVideo;
         AdManager.OnUpdateRewardVideo += UpdateUIRewardVideo;
 
         BigDouble groceryStore = GameManager.instance.GetBalanceRewardLevelUp();
@@ -575,6 +576,7 @@ public class ModalManager : MonoBehaviour
 
     public void OpenModalOfflineEarnigs()
     {
+        AdManager.OnUpdateRewardVideo -= UpdateUIRewardVideo;
         AdManager.OnUpdateRewardVideo += UpdateUIRewardVideo;
 
         BigDouble groceryStore = GameManager.instance.balanceOffline;
@@ -606,6 +608,7 @@ public class ModalManager : MonoBehaviour
 
     public void OpenModalLadyBug()
     {
+        AdManager.OnUpdateRewardVideo -= UpdateUIRewardVideo;
         AdManager.OnUpdateRewardVideo += UpdateUIRewardVideo;
 
         SoundManager.instance.PlayEffecs(SoundManager.ClipsTypeInterface.LADY_BUG);
@@ -639,6 +642,7 @@ public class ModalManager : MonoBehaviour
 
     public void OpenModalBonusSpeed()
     {
+        AdManager.OnUpdateRewardVideo -= UpdateUIRewardVideo;
         AdManager.OnUpdateRewardVideo += UpdateUIRewardVideo;
 
         UpdateUIRewardVideo();

@@ -112,8 +112,8 @@ public class Stage : MonoBehaviour
     {
         this.stageIndex = stageIndex;
         rectTransformConnection.gameObject.SetActive(StagePlayerData.bought > 0);
-        // A second Init on a stage with nothing bought only hides pooled objects and resets; pools
-        // and trees from the earlier Init stay.
+        // A second Init on a stage with nothing bought only hides pooled objects, takes this stage's
+        // price and resets; pools and trees from the earlier Init stay.
         if (StagePlayerData.bought == 0 && init)
         {
             for (int i = 0; i < objectPoolerFruits.GetList().Count; i++)
@@ -126,6 +126,7 @@ public class Stage : MonoBehaviour
                 objectPoolerTexts.GetList()[i].gameObject.SetActive(false);
             }
 
+            GetPriceNextLevel();
             ResetStage();
             UpdateTexts();
             return;
@@ -266,6 +267,8 @@ public class Stage : MonoBehaviour
             else
             {
                 textUpgrade.text = Singleton<MultipleLanguageDatabase>.Instance.full.ToUpper();
+                LeanTween.cancel(buttonUpgrade.gameObject);
+                buttonUpgrade.image.rectTransform.sizeDelta = new Vector2(165, 60);
                 buttonUpgrade.image.color = new Color32(17, 202, 90, 90);
 
                 imageArrow.gameObject.SetActive(false);
@@ -452,6 +455,7 @@ public class Stage : MonoBehaviour
             listTree[i].gameObject.SetActive(false);
         }
         UpdateSpeed();
+        GetPriceNextLevel();
         UpdateUI();
     }
 

@@ -73,6 +73,7 @@ public class TutorialManager : MonoBehaviour {
 			try {
 				// Waits for the balance to cover the next stage level before moving the hint to
 				// the upgrade button.
+				GameManager.OnUpdateBalance -= EventTapUpgradeStage1;
 				GameManager.OnUpdateBalance += EventTapUpgradeStage1;
 				SetTapToObject(UIManager.instance.GetStage(0).GetFirstTree().rectTransform, new Vector2(0, 0));
 				LeanTween.cancel(tapRectTransformTap.gameObject);
@@ -95,9 +96,7 @@ public class TutorialManager : MonoBehaviour {
 				LeanTween.scale(tapRectTransformTap, new Vector3(1.1f, 1.1f, 1f), 0.4f).setLoopPingPong(-1);
 				// Adds to the upgrade button's existing listeners rather than replacing them, so
 				// the normal upgrade still runs.
-				UIManager.instance.GetStage(0).GetButtonUpgrade().onClick.AddListener(() => {
-					EventUpgradeStage1();
-				});
+				UIManager.instance.GetStage(0).GetButtonUpgrade().onClick.AddListener(EventUpgradeStage1);
 			}
 			catch(Exception e) {
 				Invoke("CheckTutorialStep", 1f);
@@ -133,8 +132,9 @@ public class TutorialManager : MonoBehaviour {
 		// Not part of the else-if chain: the level-up hint is checked on every call, whichever
 		// step is pending.
 		if(!ObscuredPrefs.GetBool("tutorialTapLevelUp")) {
-			// CheckTutorialStep runs again after each finished step, so this handler can be added
-			// more than once and then run several times per balance update.
+			// CheckTutorialStep runs again after each finished step, so the handler is removed before
+			// it is added, to keep one subscription.
+			GameManager.OnUpdateBalance -= CheckLevelUp;
 			GameManager.OnUpdateBalance += CheckLevelUp;
 		}
 	}
@@ -192,9 +192,7 @@ public class TutorialManager : MonoBehaviour {
 		LeanTween.cancel(tapRectTransformTap.gameObject);
 		tapRectTransformTap.localScale = Vector3.one;
 		LeanTween.scale(tapRectTransformTap, new Vector3(1.1f, 1.1f, 1f), 0.4f).setLoopPingPong(-1);
-		UIManager.instance.GetStage(0).GetButtonUpgrade().onClick.AddListener(() => {
-			EventUpgradeStage1();
-		});
+		UIManager.instance.GetStage(0).GetButtonUpgrade().onClick.AddListener(EventUpgradeStage1);
 	}
 
 	public void EventTapFirstTree2() {
@@ -236,6 +234,7 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	public void EventUpgradeStage1() {
+		UIManager.instance.GetStage(0).GetButtonUpgrade().onClick.RemoveListener(EventUpgradeStage1);
 		ObscuredPrefs.SetBool("tutorialTapUpgradeStage1", true);
 		ObscuredPrefs.Save();
 		tapRectTransformTap.parent.gameObject.SetActive(false);
@@ -281,14 +280,15 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs on every balance update while subscribed; each affordable update adds the listener
-	/// again and restarts the pulse.
+	/// Runs on every balance update while subscribed; each affordable update keeps one listener on
+	/// the button and restarts the pulse.
 	/// </summary>
 	private void CheckBalanceForGroceryStoreUpgrade() {
 		if(GroceryStoreManager.instance.GetCostNextLevel() > GameManager.instance.Balance) {
 			return;
 		}
 		SetTapToObject(GroceryStoreManager.instance.buttonUpgrade.transform, new Vector2(0, -50));
+		GroceryStoreManager.instance.buttonUpgrade.onClick.RemoveListener(EventUpgradeGroceryStore);
 		GroceryStoreManager.instance.buttonUpgrade.onClick.AddListener(EventUpgradeGroceryStore);
 		LeanTween.cancel(tapRectTransformTap.gameObject);
 		tapRectTransformTap.localScale = Vector3.one;
@@ -302,6 +302,7 @@ public class TutorialManager : MonoBehaviour {
 			return;
 		}
 		SetTapToObject(UIManager.instance.buttonLevelUp.transform, new Vector2(0, -50));
+		UIManager.instance.buttonLevelUp.onClick.RemoveListener(EventLevelUp);
 		UIManager.instance.buttonLevelUp.onClick.AddListener(EventLevelUp);
 		LeanTween.cancel(tapRectTransformTap.gameObject);
 		tapRectTransformTap.localScale = Vector3.one;
